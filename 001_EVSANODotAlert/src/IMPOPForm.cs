@@ -267,7 +267,7 @@ namespace EVSANO.DotAlert
 			if(IsTopMost) {
 				topMostConst = EVSANO.DotAlert.Native.Win32.HWND_TOPMOST;
 			}else{
-				topMostConst = EVSANO.DotAlert.Native.Win32.HWND_TOPMOST;
+				topMostConst = EVSANO.DotAlert.Native.Win32.HWND_NOTOPMOST;
 			}
 			// Places the popup at the right edge of the working area, just below the screen
 			// bottom. 0x0001 keeps the current size, and SWP_NOACTIVATE keeps focus in the user's
