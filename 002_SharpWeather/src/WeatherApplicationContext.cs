@@ -235,7 +235,7 @@ namespace SharpWeather
 						// 999 marks a missing pressure, humidity, wind speed or visibility, so
 						// that line is left out of the title.
 						if(forecasts[i].CurrentCondition.BaroRead != 999F) notyWindow.TitleMessage = notyWindow.TitleMessage  + "\n" + tempWeather.label6.Text + forecasts[i].CurrentCondition.BaroRead.ToString() + " " + baroread;
-						if(forecasts[i].CurrentCondition.Humidity != 999) notyWindow.TitleMessage = notyWindow.TitleMessage  + "\n" + tempWeather.label8.Text + forecasts[i].CurrentCondition.Humidity.ToString() + "°";
+						if(forecasts[i].CurrentCondition.Humidity != 999) notyWindow.TitleMessage = notyWindow.TitleMessage  + "\n" + tempWeather.label8.Text + forecasts[i].CurrentCondition.Humidity.ToString() + "%";
 						if(forecasts[i].CurrentCondition.WindSpeed != 999) notyWindow.TitleMessage = notyWindow.TitleMessage  + "\n" + tempWeather.label13.Text + forecasts[i].CurrentCondition.WindSpeed.ToString() + " " + windspeed;
 						if(forecasts[i].CurrentCondition.Visibility != 999F) notyWindow.TitleMessage = notyWindow.TitleMessage + "\n" + tempWeather.label10.Text + forecasts[i].CurrentCondition.Visibility.ToString() + " " + vis;
 
