@@ -329,8 +329,8 @@ namespace SharpWeather
 			// already open keeps the earlier values.
 			if (f == null || f.IsDisposed) {
 				f = new Find();
-				f.Locations = this.mainForm.Locations;
-				f.units = this.mainForm.units;
+				f.Locations = WeatherMainForm.Me.Locations;
+				f.units = WeatherMainForm.Me.units;
 				f.Closed +=new EventHandler(f_Closed);
 			}
 
