@@ -27,9 +27,14 @@ static class Ui
 		return o.GetType().GetField(name, Any).GetValue(o);
 	}
 
+	public static void Call(object o, string name, params object[] args)
+	{
+		o.GetType().GetMethod(name, Any).Invoke(o, args);
+	}
+
 	/// <summary>Raises OnMouseDown or OnMouseUp of the form with a left click at x, y.</summary>
 	public static void Mouse(Form f, string on, int x, int y)
 	{
-		typeof(Control).GetMethod(on, Any).Invoke(f, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+		Call(f, on, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
 	}
 }
