@@ -25,18 +25,21 @@ public class DotAlertTests
 	[Fact]
 	public void Show_SlidesUpToTheBottomRight_AndStacksEarlierAlertsAbove()
 	{
+		// Two alerts of different sizes shown back to back, as SharpWeather's ShowNotice does.
 		PopupWindow p = NewPopup();
 		p.Show();
-		Assert.True(Ui.Pump(() => p.Visible, 5000));
 		Form first = Newest(p);
-		System.Drawing.Rectangle area = Screen.GetWorkingArea(first);
-		Assert.Equal(area.Bottom, first.Bottom);
-		Assert.Equal(area.Right, first.Right);
-
+		// Show sizes the alert before it slides up; a 2x2 alert would arrive before it is sized.
+		int height = first.Height;
+		p.Message = "A message\nof\nfour lines";
 		p.Show();
-		Assert.True(Ui.Pump(() => p.Visible, 5000));
 		Form second = Newest(p);
+		Assert.True(Ui.Pump(() => p.Visible, 5000));
+		System.Drawing.Rectangle area = Screen.GetWorkingArea(first);
+		Assert.Equal(height, first.Height);
+		Assert.NotEqual(first.Height, second.Height);
 		Assert.Equal(area.Bottom, second.Bottom);
+		Assert.Equal(area.Right, second.Right);
 		Assert.InRange(first.Bottom, second.Top - 3, second.Top + 3);
 		p.Close(false);
 		first.Close();

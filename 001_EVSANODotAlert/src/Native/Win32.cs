@@ -28,7 +28,9 @@ namespace EVSANO.DotAlert.Native
 
 		/// <summary>
 		/// Places the window (and sizes it unless flag 0x0001 is given), makes it topmost or not
-		/// after hWndInsertAfter, and shows it when SWP_SHOWWINDOW is given.
+		/// after hWndInsertAfter, and shows it when SWP_SHOWWINDOW is given. A window shown is painted
+		/// at once, as Windows paints it before the next timer message: the alert's first paint
+		/// sizes it before its fade-in timer ticks.
 		/// </summary>
 		internal static bool SetWindowPos(int hWnd, int hWndInsertAfter, int x, int y, int cx, int cy, int flags)
 		{
@@ -39,7 +41,10 @@ namespace EVSANO.DotAlert.Native
 				f.SetBounds(x, y, cx, cy);
 			}
 			f.TopMost = (hWndInsertAfter == HWND_TOPMOST);
-			if((flags & SWP_SHOWWINDOW) != 0) f.Show();
+			if((flags & SWP_SHOWWINDOW) != 0) {
+				f.Show();
+				f.Refresh();
+			}
 			return true;
 		}
 	}
