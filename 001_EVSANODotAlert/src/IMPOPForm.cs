@@ -198,9 +198,11 @@ namespace EVSANO.DotAlert
 		/// <param name="disposing"></param>
 		protected override void Dispose( bool disposing ) {
 
-			// Only the timers are disposed, and the hit-test regions are dropped.
+			// The timers and the close images are disposed, and so are the hit-test regions.
 			if( disposing ) {
 				
+				close_down.Dispose();
+				close_up.Dispose();
 				if(this.WaitTimer != null) {
 					this.WaitTimer.Dispose();
 				}
@@ -370,12 +372,13 @@ namespace EVSANO.DotAlert
 			//다른 form들도 같이 올리자..
 			lock(this.IMFormList.SyncRoot)
 			{
-				// The other stacked popups move up by the same step so they stay above this one.
+				// The other stacked popups move up by the same step so they stay above this one;
+				// within 5 px that step is the 1 px this popup moves.
 				foreach (Form f in this.IMFormList)
 				{
 					if(!f.Equals(this))
 					{
-						f.Top -=  System.Convert.ToInt32(arg);
+						f.Top -=  Math.Max(System.Convert.ToInt32(arg), 1);
 					}
 				}
 			}
@@ -607,7 +610,7 @@ namespace EVSANO.DotAlert
 				
 				// when having Flat Border Style
 				if(this.BorderStyle == Border3DStyle.Flat | this.BorderStyle == Border3DStyle.Adjust){
-					g.DrawRectangle(new Pen(this.BorderColor, 1), 0, 0, this.Width-1, this.Height-1);
+					using(Pen pen = new Pen(this.BorderColor, 1)) g.DrawRectangle(pen, 0, 0, this.Width-1, this.Height-1);
 				}else{ // when having 3D Border Style
 					ControlPaint.DrawBorder3D(g, 0, 0, base.Width, base.Height, this.BorderStyle);
 				}
@@ -618,6 +621,9 @@ namespace EVSANO.DotAlert
 					this.FirstPaint = false;
 					EVSANO.DotAlert.Native.Win32.MoveWindow(this.Handle.ToInt32(), DesktopRec.Width - maxWidth, DesktopRec.Bottom+1, maxWidth, maxHeight, true);
 				}
+				mfb.Dispose();
+				tfb.Dispose();
+				sf.Dispose();
 
 			} catch(Exception ex) {
 				// Paint errors are written to the console and swallowed, so painting never throws.
@@ -635,12 +641,13 @@ namespace EVSANO.DotAlert
 		private void DrawGradient(Graphics g, Color color1, Color color2, System.Drawing.Drawing2D.LinearGradientMode mode, Rectangle rec) {
 			// Equal colours use a solid fill instead of a gradient brush.
 			if(color1.Equals(color2)) {
-				g.FillRectangle(new SolidBrush(color1), rec);
+				using(SolidBrush brush = new SolidBrush(color1)) g.FillRectangle(brush, rec);
 				return;
 			}
 			System.Drawing.Drawing2D.LinearGradientBrush aBrush = 
 				new System.Drawing.Drawing2D.LinearGradientBrush(rec, color1, color2, mode);
 			g.FillRectangle(aBrush, rec);
+			aBrush.Dispose();
 		}
 
 		#endregion

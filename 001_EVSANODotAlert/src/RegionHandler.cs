@@ -20,10 +20,11 @@ namespace EVSANO.DotAlert
 		internal void Add(Region rgn, string key)
 		{
 			// Adding an existing name replaces its region, so each repaint overwrites the last
-			// one.
+			// one, which is disposed.
 			if(!RegionCol.ContainsKey(key)) {
 				RegionCol.Add(key, rgn);
 			}else {
+				((Region)RegionCol[key]).Dispose();
 				RegionCol[key] = rgn;
 			}
 		}
@@ -32,13 +33,14 @@ namespace EVSANO.DotAlert
 		/// clear region collection
 		/// </summary>
 		internal void Clear() {
+			foreach(Region r in RegionCol.Values) r.Dispose();
 			RegionCol.Clear();
 		}
 		/// <summary>
 		/// remove the region at specified index from region collection
 		/// </summary>
 		internal void Remove(int index) {
-			RegionCol.Remove(index);
+			RegionCol.Remove(new ArrayList(RegionCol.Keys)[index]);
 		}
 
 		/// <summary>
@@ -115,7 +117,7 @@ namespace EVSANO.DotAlert
 															  System.Convert.ToInt32(r.GetBounds(g).Y), 
 															  System.Convert.ToInt32(r.GetBounds(g).Width), 
 															  System.Convert.ToInt32(r.GetBounds(g).Height));
-				g.DrawRectangle(new Pen(Color.GreenYellow), rect);
+				using(Pen pen = new Pen(Color.GreenYellow)) g.DrawRectangle(pen, rect);
 			}
 		}
 	// internal class RegionHandler end
