@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -13,13 +12,13 @@ public class WeatherTests
 	static readonly DateTime ObservedAt = new DateTime(2026, 12, 14, 3, 0, 0);
 
 	/// <summary>
-	/// Starts the weather service stand-in in this process (unless one already listens), and
-	/// keeps the settings in a registry folder of the tests' own.
+	/// Starts the weather service stand-in in this process (unless one already listens). HKLM
+	/// can't be written here, as for a user who is not an administrator; HKCU is kept in the HOME
+	/// of the tests' own that Tests.runsettings gives.
 	/// </summary>
 	static WeatherTests()
 	{
-		string store = Path.Combine(Path.GetTempPath(), "SharpWeatherTests" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", store);
+		Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", "/dev/null/registry");
 		Thread service = new Thread(delegate() { try { WeatherService.Program.Main(new string[0]); } catch(Exception) {} });
 		service.IsBackground = true;
 		service.Start();
@@ -31,7 +30,7 @@ public class WeatherTests
 
 	static void Settings(string current, params string[] locations)
 	{
-		RegistryKey rk = Registry.LocalMachine.CreateSubKey("SOFTWARE\\weathervendor.example\\SharpWeather");
+		RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\weathervendor.example\\SharpWeather");
 		rk.SetValue("Locations", locations);
 		rk.SetValue("CurrentLocation", current);
 		rk.SetValue("Units", "Metric");

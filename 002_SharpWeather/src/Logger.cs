@@ -4,13 +4,16 @@ using System.IO;
 namespace SharpWeather
 {
 	/// <summary>
-	/// Appends faults to SharpWeather.log beside the program.
+	/// Appends faults to SharpWeather.log in the user's own SharpWeather folder, which a user who
+	/// is not an administrator can write.
 	/// </summary>
 	public class Logger
 	{
 		public static void Write(Exception e)
 		{
-			File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SharpWeather.log"),
+			string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SharpWeather");
+			Directory.CreateDirectory(folder);
+			File.AppendAllText(Path.Combine(folder, "SharpWeather.log"),
 				DateTime.Now.ToString("s") + " " + e.ToString() + Environment.NewLine);
 		}
 	}

@@ -65,9 +65,9 @@ namespace SharpWeather
 		/// </summary>
 		public WeatherApplicationContext()
 		{
-			// The locale is kept under HKLM. On the first run the default in local ("EN") is
-			// written; after that the stored value replaces it.
-			RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SOFTWARE\\weathervendor.example\\"+AppName);
+			// The locale is kept under HKCU, which any user may write. On the first run the default in
+			// local ("EN") is written; after that the stored value replaces it.
+			RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\weathervendor.example\\"+AppName);
 			if (rk.GetValue("Localization")==null) {
 				rk.SetValue("Localization",local);
 			}

@@ -8,7 +8,7 @@ namespace SharpWeather
 {
 	/// <summary>
 	/// The options form. It also holds the tray menu and the weather pictures, and the settings,
-	/// read from HKLM\SOFTWARE\weathervendor.example\SharpWeather when it is built.
+	/// read from HKCU\SOFTWARE\weathervendor.example\SharpWeather when it is built.
 	/// </summary>
 	public class WeatherMainForm : System.Windows.Forms.Form
 	{
@@ -164,7 +164,7 @@ namespace SharpWeather
 		/// </summary>
 		private void LoadSettings()
 		{
-			RegistryKey rk = Registry.LocalMachine.CreateSubKey(KeyName);
+			RegistryKey rk = Registry.CurrentUser.CreateSubKey(KeyName);
 			local = (string)rk.GetValue("Localization", "EN");
 			string[] names = (string[])rk.GetValue("Locations", new string[0]);
 			ulocs = new wLocation[names.Length];
@@ -194,7 +194,7 @@ namespace SharpWeather
 			foreach(string line in txtLocations.Lines) {
 				if(line.Trim().Length > 0) names.Add(line.Trim());
 			}
-			RegistryKey rk = Registry.LocalMachine.CreateSubKey(KeyName);
+			RegistryKey rk = Registry.CurrentUser.CreateSubKey(KeyName);
 			rk.SetValue("Localization", txtLocal.Text);
 			rk.SetValue("Locations", (string[])names.ToArray(typeof(string)));
 			rk.SetValue("CurrentLocation", txtCurrLocation.Text.Trim());
