@@ -426,8 +426,9 @@ namespace SharpWeather
 				DrawWeatherIcon(icon,temp);
 		
 			}
-			catch
+			catch(Exception e)
 			{
+				Logger.Write(e);
 			}
 		}
 
@@ -447,6 +448,7 @@ namespace SharpWeather
 			// The temperature is drawn at the main form's font size from the top-left corner, so
 			// longer values may be cut off at 16 pixels.
 			gText.DrawString(temp.ToString()+"°",TextFont,brush,0,0);
+			brush.Dispose();
 
 
 			ShowIcons();
