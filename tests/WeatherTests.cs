@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -89,12 +90,19 @@ public class WeatherTests
 	}
 
 	[Fact]
-	public void Start_ShowsTheCurrentPlacesConditionInTheTray()
+	public void Start_ShowsTheCurrentPlacesConditionInTheTray_AndRedrawsReleaseTheOldIcons()
 	{
 		Settings("London", "Seoul", "London");
 		WeatherApplicationContext context = new WeatherApplicationContext();
 		Assert.Equal("8° Light Rain", context.WeatherNotifyIcon.Text);
 		Assert.Equal("8° Light Rain", context.WeatherNotifyText.Text);
+
+		// Each redraw makes two icon handles; kept, they cost about 2.5 KB a redraw.
+		Func<long> memory = delegate { GC.Collect(); GC.WaitForPendingFinalizers(); GC.Collect(); return Process.GetCurrentProcess().WorkingSet64; };
+		for(int i=0;i<5000;i++) Ui.Call(context, "ShowIcons");
+		long before = memory();
+		for(int i=0;i<10000;i++) Ui.Call(context, "ShowIcons");
+		Assert.InRange(memory() - before, long.MinValue, 10L << 20);
 		Close(context);
 	}
 

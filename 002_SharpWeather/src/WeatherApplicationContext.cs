@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Globalization;
 using System.Windows.Forms;
@@ -456,12 +457,19 @@ namespace SharpWeather
 
 		private void ShowIcons() 
 		{
-			// GetHicon makes a new icon handle from the bitmap each time this runs.
+			// GetHicon makes a new icon handle from the bitmap each time this runs, so the previous
+			// handles are destroyed once the tray shows the new ones.
+			Icon oldIcon = iIcon, oldText = iText;
 			iIcon = Icon.FromHandle(bIcon.GetHicon());
 			iText = Icon.FromHandle(bText.GetHicon());
 			if(WeatherNotifyIcon!=null ) WeatherNotifyIcon.Icon = iIcon;
 			if(WeatherNotifyText!=null) WeatherNotifyText.Icon = iText;
+			if(oldIcon!=null) DestroyIcon(oldIcon.Handle);
+			if(oldText!=null) DestroyIcon(oldText.Handle);
 		}
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 		#endregion
 
 		#region Dialog Closing Routines to Reset Variables
