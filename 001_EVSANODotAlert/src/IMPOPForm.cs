@@ -124,12 +124,12 @@ namespace EVSANO.DotAlert
 
 		#region Private Member Variables
 		/// <summary>
-		/// DesktopRec is the working area, which excludes the taskbar, and DesktopBounds is the
+		/// DesktopRec is the working area, which excludes the taskbar, and ScreenBounds is the
 		/// whole screen. The popup starts below the screen and slides up until its bottom meets
 		/// DesktopRec.Bottom.
 		/// </summary>
 		private Rectangle DesktopRec;
-		private Rectangle DesktopBounds;
+		private Rectangle ScreenBounds;
 		private System.Windows.Forms.Timer WaitTimer;
 		private System.Windows.Forms.Timer FadeInTimer;
 		private System.Windows.Forms.Timer FadeOutTimer;
@@ -176,7 +176,7 @@ namespace EVSANO.DotAlert
 			
 			// Set Popup form style
 			DesktopRec = Screen.GetWorkingArea(this);
-			DesktopBounds = Screen.GetBounds(this);
+			ScreenBounds = Screen.GetBounds(this);
 
 			this.FormBorderStyle = FormBorderStyle.None;
 			this.ShowInTaskbar = false;
@@ -274,7 +274,7 @@ namespace EVSANO.DotAlert
 			// Places the popup at the right edge of the working area, just below the screen
 			// bottom. 0x0001 keeps the current size, and SWP_NOACTIVATE keeps focus in the user's
 			// window.
-			EVSANO.DotAlert.Native.Win32.SetWindowPos(this.Handle.ToInt32(), topMostConst, DesktopRec.Width - this.Width, DesktopBounds.Bottom, 0, 0, 0x0001|EVSANO.DotAlert.Native.Win32.SWP_NOACTIVATE|EVSANO.DotAlert.Native.Win32.SWP_SHOWWINDOW);
+			EVSANO.DotAlert.Native.Win32.SetWindowPos(this.Handle.ToInt32(), topMostConst, DesktopRec.Width - this.Width, ScreenBounds.Bottom, 0, 0, 0x0001|EVSANO.DotAlert.Native.Win32.SWP_NOACTIVATE|EVSANO.DotAlert.Native.Win32.SWP_SHOWWINDOW);
 			this.FadeInTimer.Enabled = true;
 		}
 		/// <summary>
@@ -299,17 +299,10 @@ namespace EVSANO.DotAlert
 		/// <param name="ctlName">out param, to hold the control name if found</param>
 		/// <returns>if control is found</returns>
 		internal bool Inbound(int x, int y, out string ctlName) {
-			string keyName;
 			// The title region contains the button region, and Hashtable order is not defined, so
 			// a point on the button may be reported as "title". Use InboundControl to test a
 			// specific area.
-			bool bFound = RHandler.InBounds(x, y, out keyName);
-			if(keyName != null) {
-				ctlName = keyName;
-			}else{
-				ctlName = null;
-			}
-			return bFound;
+			return RHandler.InBounds(x, y, out ctlName);
 		}
 
 		/// <summary>
@@ -346,27 +339,27 @@ namespace EVSANO.DotAlert
 		/// <param name="sender">object</param>
 		/// <param name="e">EventArgs</param>
 		private void FadeInTimer_Tick(object sender, System.EventArgs e) {
-			float arg;
+			float step;
 
 			// Each step is a quarter of the remaining distance, in integer division, so the slide
 			// eases out. For example, a popup 80 px below the working-area bottom moves 20 px.
 			if((base.Bottom-DesktopRec.Bottom) > 0) {
-				arg = (float)((base.Bottom-DesktopRec.Bottom)/4);
+				step = (base.Bottom-DesktopRec.Bottom)/4;
 			} else {
-				arg = 1;
+				step = 1;
 			}
 
 			// Within 5 px it moves 1 px per tick, so it lands exactly on DesktopRec.Bottom, which
 			// the equality stop test below requires.
 			if ((base.Bottom-DesktopRec.Bottom) > 5) {
-				base.Top -= System.Convert.ToInt32(arg);
+				base.Top -= System.Convert.ToInt32(step);
 			} else { 
 				base.Top -= 1; 
 			} 
 
 			// Opacity rises as the step shrinks: a step of 20 gives 0.0325 and a step of 1 gives
 			// 0.65.
-			base.Opacity = (float)(0.65f/arg);
+			base.Opacity = 0.65f/step;
 
 
 			//다른 form들도 같이 올리자..
@@ -378,7 +371,7 @@ namespace EVSANO.DotAlert
 				{
 					if(!f.Equals(this))
 					{
-						f.Top -=  Math.Max(System.Convert.ToInt32(arg), 1);
+						f.Top -=  Math.Max(System.Convert.ToInt32(step), 1);
 					}
 				}
 			}
@@ -401,9 +394,9 @@ namespace EVSANO.DotAlert
 		/// <param name="e">EventArgs</param>
 		private void FadeOutTimer_Tick(object sender, System.EventArgs e) {
 			// Fade Out 
-			FadeCounter -= (float)0.08;
+			FadeCounter -= 0.08f;
 			// Dropping 0.08 every 12 ms goes from 1 to below 0 in 13 ticks, about 150 ms.
-			this.Opacity = (float)FadeCounter;
+			this.Opacity = FadeCounter;
 			if(FadeCounter < 0f) {
 				FadeOutTimer.Enabled = false;
 				this.IsVisible = false;
@@ -461,9 +454,8 @@ namespace EVSANO.DotAlert
 			} else {
 				ControlPaint.DrawImageDisabled(g, close_down, base.Width-18, 3, Color.Transparent);
 			}
-			string keyName = "button"; 
 			// The "button" region sits inside the "title" region.
-			RHandler.Add(new Region(new Rectangle(base.Width-18, 3, 14, 14)), keyName);
+			RHandler.Add(new Region(new Rectangle(base.Width-18, 3, 14, 14)), "button");
 		}
 		/// <summary>
 		/// Internal method draws message area and title area
@@ -479,7 +471,7 @@ namespace EVSANO.DotAlert
 				int maxHeight = 0;
 				int maxWidth = 0;
 				// Text is wrapped at 300 px wide, within a 700 px tall layout box.
-				SizeF format = new SizeF(0f, 700f);
+				SizeF layoutArea = new SizeF(0f, 700f);
 				// This changes the shared GenericTypographic instance for the whole process.
 				// Drawing here uses the fresh default sf.
 				StringFormat.GenericTypographic.Alignment = StringAlignment.Near;
@@ -500,19 +492,19 @@ namespace EVSANO.DotAlert
 
 					if(mSize.Width > 300f) {
 						//Max Width 300
-						format.Width = 300f;
+						layoutArea.Width = 300f;
 					} else {
 						// Example: a 120 px title with a 16 px image gives 120 + 10 + 20 = 150,
 						// and a close button adds 16 for 166.
-						format.Width = (mSize.Width + 10f + ImageRec.Width);
+						layoutArea.Width = (mSize.Width + 10f + ImageRec.Width);
 					}
 
 					if(this.CloseButton) {
-						format.Width += 16f;
+						layoutArea.Width += 16f;
 					}
-					maxWidth = System.Convert.ToInt32(format.Width);
+					maxWidth = System.Convert.ToInt32(layoutArea.Width);
 
-					SizeF tSize = g.MeasureString(TitleMessage, TitleFont, format, sf, out chFit, out lnFit);
+					SizeF tSize = g.MeasureString(TitleMessage, TitleFont, layoutArea, sf, out chFit, out lnFit);
 					// Title height is the taller of the image and the text, plus 5 px.
 					if(ImageRec.Height > tSize.Height) {
 						maxHeight = ImageRec.Height+5;
@@ -526,18 +518,15 @@ namespace EVSANO.DotAlert
 						if(TitleImageAlign == ImageAlignment.Left) {
 							g.DrawImage(TitleImage, 4, 3, TitleImage.Width, TitleImage.Height);
 							g.DrawString(TitleMessage, TitleFont, tfb, new RectangleF(4+ImageRec.Width, 2, tSize.Width, tSize.Height), sf);
-							string keyName = "title";
-							RHandler.Add(new Region(new RectangleF(0, 0, maxWidth, maxHeight)), keyName);
+							RHandler.Add(new Region(new RectangleF(0, 0, maxWidth, maxHeight)), "title");
 						} else if(TitleImageAlign == ImageAlignment.Right) {
 							g.DrawImage(TitleImage, base.Width-ImageRec.Width-2, 3);
 							g.DrawString(TitleMessage, TitleFont, tfb, new RectangleF(2, 2, maxWidth-ImageRec.Width, tSize.Height), sf);
-							string keyName = "title";
-							RHandler.Add(new Region(new RectangleF(0, 0, maxWidth, maxHeight)), keyName);
+							RHandler.Add(new Region(new RectangleF(0, 0, maxWidth, maxHeight)), "title");
 						}
 					} else {
 						g.DrawString(TitleMessage, TitleFont, tfb, new RectangleF(4, 2, tSize.Width, tSize.Height), sf);
-						string keyName = "title";
-						RHandler.Add(new Region(new RectangleF(0, 0, base.Width, maxHeight)), keyName);
+						RHandler.Add(new Region(new RectangleF(0, 0, base.Width, maxHeight)), "title");
 					}
 				}
 
@@ -558,18 +547,18 @@ namespace EVSANO.DotAlert
 					
 					// The body can only widen the layout, up to 300 px. If the title already
 					// reached 300, the width is unchanged.
-					if(format.Width < 300f) { // Max Width 300
+					if(layoutArea.Width < 300f) { // Max Width 300
 						//If Width of message is bigger than 300, set width to 300.
 						if(mSize.Width > 300f) {
-							format.Width = 300f;
-						} else if(format.Width < (mSize.Width + ImageRec.Width)) {
-							format.Width = (mSize.Width + 10f + ImageRec.Width);
+							layoutArea.Width = 300f;
+						} else if(layoutArea.Width < (mSize.Width + ImageRec.Width)) {
+							layoutArea.Width = (mSize.Width + 10f + ImageRec.Width);
 						}
 					}
 					//Title Message Width Sync
-					if(maxWidth < format.Width) maxWidth = System.Convert.ToInt32(format.Width);
+					if(maxWidth < layoutArea.Width) maxWidth = System.Convert.ToInt32(layoutArea.Width);
 
-					SizeF bSize = g.MeasureString(Message, MsgFont, format, sf, out chFit, out lnFit);
+					SizeF bSize = g.MeasureString(Message, MsgFont, layoutArea, sf, out chFit, out lnFit);
 
 					//Message Area Width Adjust
 					if(maxWidth < System.Convert.ToInt32(bSize.Width + ImageRec.Width + 6f)) {
@@ -592,19 +581,16 @@ namespace EVSANO.DotAlert
 						if(MsgImageAlign == ImageAlignment.Left) {
 							g.DrawImage(MsgImage, 4, titleHeight+1, MsgImage.Width, MsgImage.Height);
 							g.DrawString(Message, MsgFont, mfb, new RectangleF(4+ImageRec.Width, titleHeight+3, bSize.Width, bSize.Height), sf);
-							string keyName = "body";
-							RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), keyName);
+							RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), "body");
 						} else if(MsgImageAlign == ImageAlignment.Right) {
 							g.DrawImage(MsgImage, base.Width-ImageRec.Width-2, titleHeight+1, MsgImage.Width, MsgImage.Height);
 							g.DrawString(Message, MsgFont, mfb, new RectangleF(2, titleHeight+3, maxWidth-ImageRec.Width, bSize.Height), sf);
-							string keyName = "body";
-							RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), keyName);
+							RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), "body");
 						}
 					} else {
 						// Message Without Image
 						g.DrawString(Message, MsgFont, mfb, new RectangleF(4, titleHeight+3, maxWidth, maxHeight), sf);
-						string keyName = "body";
-						RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), keyName);
+						RHandler.Add(new Region(new RectangleF(0, titleHeight, maxWidth, bSize.Height)), "body");
 					}
 				}
 				
