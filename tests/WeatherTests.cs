@@ -160,7 +160,7 @@ public class WeatherTests
 			WeatherMainForm.Me.btnOK.PerformClick();
 		}
 		Menu(context, 1);
-		Find find = (Find)Ui.Field(context, "f");
+		Find find = (Find)Ui.Field(context, "find");
 		find.cbLocation.SelectedIndex = 1;
 		find.btnFind.PerformClick();
 

@@ -57,8 +57,8 @@ namespace SharpWeather
 		private Icon iconWait;
 		private PopupWindow notyWindow;
 		private string ttText="";
-		private About a;
-		private Find f;
+		private About about;
+		private Find find;
 		#endregion
 		#region Constructor
 		/// <summary>
@@ -100,7 +100,6 @@ namespace SharpWeather
 			iconWait = icon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("SharpWeather.Wait.ico"));
 			tempWeather=new ucWeather();
 			mainForm = new WeatherMainForm();
-			ResourceManager resources = new ResourceManager(this.GetType());
 			
 			
 			// Let's setup the resources we will use to draw the dynamic Icons
@@ -186,11 +185,11 @@ namespace SharpWeather
 
 		private void WeatherNotifyIcon_DoubleClick(object sender, System.EventArgs e)
 		{
-			// After the popup has closed and t_Closed cleared the field, this call only builds a
-			// new window. The next call shows it.
+			// After the popup has closed and notyWindow_Closed cleared the field, this call only
+			// builds a new window. The next call shows it.
 			if(notyWindow==null) {
 				notyWindow = new PopupWindow();
-				notyWindow.Closed +=new EventHandler(t_Closed);
+				notyWindow.Closed +=new EventHandler(notyWindow_Closed);
 			}
 			else
 				if(!notyWindow.Visible) {
@@ -254,7 +253,7 @@ namespace SharpWeather
 					}
 					// This runs in both branches, so the condition's Icon index must be valid in
 					// imageList2 even when no data came back.
-					notyWindow.TitleImage=(Image)WeatherMainForm.Me.imageList2.Images[forecasts[i].CurrentCondition.Icon];
+					notyWindow.TitleImage=WeatherMainForm.Me.imageList2.Images[forecasts[i].CurrentCondition.Icon];
 					notyWindow.Show();
 				}
 
@@ -303,18 +302,18 @@ namespace SharpWeather
 		{
 			// A disposed or closed About window is replaced. An open one is only brought to the
 			// front.
-			if (a == null || a.IsDisposed)  {
-				a = new About();
-				a.Closed +=new EventHandler(a_Closed);
+			if (about == null || about.IsDisposed)  {
+				about = new About();
+				about.Closed +=new EventHandler(about_Closed);
 			}
 
-			if(!a.Visible) {
-				a.Show();
-				a.Activate();
+			if(!about.Visible) {
+				about.Show();
+				about.Activate();
 				return;
 			}
 			else {
-				a.Activate();
+				about.Activate();
 				return;
 			}
 		}
@@ -328,20 +327,20 @@ namespace SharpWeather
 		{
 			// Locations and units are copied only when the Find window is created, so one that is
 			// already open keeps the earlier values.
-			if (f == null || f.IsDisposed) {
-				f = new Find();
-				f.Locations = WeatherMainForm.Me.Locations;
-				f.units = WeatherMainForm.Me.units;
-				f.Closed +=new EventHandler(f_Closed);
+			if (find == null || find.IsDisposed) {
+				find = new Find();
+				find.Locations = WeatherMainForm.Me.Locations;
+				find.units = WeatherMainForm.Me.units;
+				find.Closed +=new EventHandler(find_Closed);
 			}
 
-			if(!f.Visible) {
-				f.Show();
-				f.Activate();
+			if(!find.Visible) {
+				find.Show();
+				find.Activate();
 				return;
 			}
 			else {
-				f.Activate();
+				find.Activate();
 				return;
 			}
 		}
@@ -476,15 +475,15 @@ namespace SharpWeather
 		/// <summary>
 		/// Clearing the field makes the next menu click build a new dialog.
 		/// </summary>
-		private void a_Closed(object sender, EventArgs e)
+		private void about_Closed(object sender, EventArgs e)
 		{
-			a=null;
+			about=null;
 		}
-		private void f_Closed(object sender, EventArgs e)
+		private void find_Closed(object sender, EventArgs e)
 		{
-			f=null;
+			find=null;
 		}
-		private void t_Closed(object sender, EventArgs e)
+		private void notyWindow_Closed(object sender, EventArgs e)
 		{
 			notyWindow=null;
 		}
